@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Net.Http;
+using System.Threading.Tasks;
+using System.Net.Http.Formatting;
+using System.Net.Http.Headers;
+using TELVILIO.DATA;
+using TELVILIO.DATA.Common;
+using TELVILIO.ServiceCommon;
+using Newtonsoft.Json;
+
+namespace TELVILIO.Utils
+{
+    public class HttpHelper : IDisposable
+    {
+        #region Constructor & Method
+        HttpClient httpClient = new HttpClient();
+
+        public HttpHelper(string baseAddress)
+        {
+            Headers = new Dictionary<string, string>();
+            BaseAddress = baseAddress;
+        }
+
+        private async Task<T> Send<T>(HttpMethod verb, string url, object body = null, params object[] values)
+        {
+            var sbUrl = new StringBuilder(BaseAddress);
+            sbUrl.Append(url);
+            foreach (var value in values)
+            {
+                sbUrl.Append("/");
+                sbUrl.Append(value);
+            }
+            httpClient.BaseAddress = new Uri(sbUrl.ToStr());
+
+            if (Headers != null)
+                foreach (KeyValuePair<string, string> header in Headers)
+                    httpClient.DefaultRequestHeaders.Add(header.Key, header.Value);
+
+
+            HttpRequestMessage request = new HttpRequestMessage(verb, httpClient.BaseAddress);
+
+             MediaTypeFormatter formatter = new JsonMediaTypeFormatter();
+
+            #region Intialize MIME Type Handler to handle R/W request to Requested-Content Type on API side
+            httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+            #endregion
+
+            if (body != null)
+            {
+                request.Content = new ObjectContent(body.GetType(), body, formatter);
+            }
+
+            HttpResponseMessage response = await httpClient.SendAsync(request);
+
+            if (response.IsSuccessStatusCode)
+                return await response.Content.ReadAsAsync<T>();
+            else
+                return default(T);
+
+        }
+        #endregion
+
+        #region Variables & Prop
+        public Dictionary<string, string> Headers { get; private set; }
+        public string BaseAddress { get; private set; }
+        #endregion
+
+        #region Exposed Method
+        public async Task<T> GetAsync<T>(string url = "", params object[] values)
+        {
+            return await Send<T>(HttpMethod.Get, url, null, values);
+        }
+
+        public async Task<T> PostAsync<T>(string url = "", object body = null)
+        {
+            return await Send<T>(HttpMethod.Post, url, body);
+        }
+
+        public async Task<T> PutAsync<T>(string url = "", object body = null)
+        {
+            return await Send<T>(HttpMethod.Put, url, body);
+        }
+
+        public async Task<T> DeleteAsync<T>(string url = "", object body = null)
+        {
+            return await Send<T>(HttpMethod.Delete, url, body);
+        }
+
+        public void Dispose()
+        {
+            httpClient.Dispose();
+        }
+
+        #endregion
+
+    }
+
+    public enum HttpContentType
+    {
+        Json,
+        Xml
+    }
+
+    public enum HttpServiceType
+    {
+        REST,
+        SOAP
+    }
+}
