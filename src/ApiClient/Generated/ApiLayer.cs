@@ -89,6 +89,11 @@ namespace TELVILIO.ApiClient
         {
             Save<object>(DataAddOn);
         }
+
+        public void Save<TDataAddOn>(TDataAddOn dataAddOn)
+        {
+            SaveAsync<TDataAddOn>(dataAddOn).Wait();
+        }
         #endregion
         #region AddDefaultCondition
         public void AddDefaultCondition(string Condition, params object[] values)
@@ -335,6 +340,20 @@ namespace TELVILIO.ApiClient
 
         public string NumberField { get; private set; }
 
+        /// <summary>
+        /// Key value of the current record; null when there is none.
+        /// </summary>
+        public object PrimaryKeyValue
+        {
+            get
+            {
+                if (Current == null)
+                    return null;
+
+                return Current.PrimaryKeyValue;
+            }
+        }
+
 
         public long RecordCount { get; private set; }
 
@@ -429,7 +448,7 @@ namespace TELVILIO.ApiClient
             {
                 var result = request.PostV2<TModel1, TDataAddOn>(queryString, bodyObject);
                 if (!result.IsSuccess && !ApiUtils.DontThrowApiException)
-                    throw new ESSBLException(bodyObject.Errors);
+                    throw new ESSBLException(result.Errors);
                 return result;
             }
         }
@@ -445,7 +464,7 @@ namespace TELVILIO.ApiClient
             {
                 var result = await request.PostAsyncV2<TModel1, TDataAddOn>(queryString, bodyObject);
                 if (!result.IsSuccess && !ApiUtils.DontThrowApiException)
-                    throw new ESSBLException(bodyObject.Errors);
+                    throw new ESSBLException(result.Errors);
                 return result;
             }
         }
@@ -458,7 +477,7 @@ namespace TELVILIO.ApiClient
             {
                 var result = request.PutV2(queryString, bodyObject);
                 if(!result.IsSuccess && !ApiUtils.DontThrowApiException)
-                    throw new ESSBLException(bodyObject.Errors);
+                    throw new ESSBLException(result.Errors);
                 return result;
             }
         }
@@ -472,7 +491,7 @@ namespace TELVILIO.ApiClient
             {
                 var result = await request.PutV2Async(queryString, bodyObject);
                 if (!result.IsSuccess && !ApiUtils.DontThrowApiException)
-                    throw new ESSBLException(bodyObject.Errors);
+                    throw new ESSBLException(result.Errors);
                 return result;
             }
         }
@@ -508,7 +527,7 @@ namespace TELVILIO.ApiClient
 
             var dto = new DataTransferObject<TModel, TDataAddOn>(Current);
             dto.Mode = Mode;
-            dto.Data = dataAddOn;
+            dto.DataAddon = dataAddOn;
             SetRequestHeader(dto);
             dto.ReturnAddOn = true;
             dto.ReturnObject = true;
@@ -520,6 +539,11 @@ namespace TELVILIO.ApiClient
                 var result = await request.PostAsyncV2<TModel, TDataAddOn>(queryBuilder, dto);
                 SetResponseHeader(result);
             }
+        }
+
+        protected string CreateQueryBuilder(string format, params object[] values)
+        {
+            return "?" + string.Format(format, values);
         }
 
         public string ControllerName

@@ -1,7 +1,6 @@
 using TELVILIO.ServiceCommon;
 using TELVILIO.Utils;
 using TELVILIO.DATA;
-using TELVILIO.DATA.Common.Modals;
 using TELVILIO.DATA.Common;
 using Newtonsoft.Json;
 using UT.Models;
@@ -33,6 +32,11 @@ namespace TELVILIO.ApiClient
         bool BulkTransaction { get; }
         object GetCurrentList();
 
+    }
+
+    public interface IApiLayer<TModel, TApiClient> : IApiLayer, IApiAccess<TModel, TApiClient> where TModel : IModalBase, new()
+        where TApiClient : IApiLayer
+    {
     }
     #endregion
 

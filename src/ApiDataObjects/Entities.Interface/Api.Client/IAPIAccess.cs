@@ -9,8 +9,6 @@ using System.Threading.Tasks;
 using UT.Models;
 using TELVILIO.ServiceCommon.Notifications;
 using System.Collections.Concurrent;
-using TELVILIO.DATA.Channel;
-using UT.Constants;
 
 namespace TELVILIO.ApiClient
 {
@@ -34,5 +32,10 @@ namespace TELVILIO.ApiClient
         string SubscribeAlert(Action<Message<T>> action);
 
         bool UnsubscribeAlert(string queueName);
+    }
+
+    public interface IApiAccess<TModel, TApiClient> : IApiAccess<TModel> where TModel : IStaticModalBase, new()
+        where TApiClient : IApiAccess
+    {
     }
 }

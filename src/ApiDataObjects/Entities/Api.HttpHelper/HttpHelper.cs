@@ -10,6 +10,7 @@ using TELVILIO.DATA;
 using TELVILIO.DATA.Common;
 using TELVILIO.ServiceCommon;
 using Newtonsoft.Json;
+using TELVILIO.ApiClient;
 
 namespace TELVILIO.Utils
 {
@@ -22,6 +23,11 @@ namespace TELVILIO.Utils
         {
             Headers = new Dictionary<string, string>();
             BaseAddress = baseAddress;
+        }
+
+        public HttpHelper(string uri, string address)
+            : this(uri + address)
+        {
         }
 
         private async Task<T> Send<T>(HttpMethod verb, string url, object body = null, params object[] values)
@@ -39,6 +45,8 @@ namespace TELVILIO.Utils
                 foreach (KeyValuePair<string, string> header in Headers)
                     httpClient.DefaultRequestHeaders.Add(header.Key, header.Value);
 
+            if (!Anonymous)
+                httpClient.DefaultRequestHeaders.Add("token", ApiUtils.Token);
 
             HttpRequestMessage request = new HttpRequestMessage(verb, httpClient.BaseAddress);
 
@@ -54,6 +62,7 @@ namespace TELVILIO.Utils
             }
 
             HttpResponseMessage response = await httpClient.SendAsync(request);
+            ResponseHeaders = response.Headers;
 
             if (response.IsSuccessStatusCode)
                 return await response.Content.ReadAsAsync<T>();
@@ -66,12 +75,61 @@ namespace TELVILIO.Utils
         #region Variables & Prop
         public Dictionary<string, string> Headers { get; private set; }
         public string BaseAddress { get; private set; }
+        public bool Anonymous { get; set; }
+        public HttpResponseHeaders ResponseHeaders { get; private set; }
         #endregion
 
         #region Exposed Method
         public async Task<T> GetAsync<T>(string url = "", params object[] values)
         {
             return await Send<T>(HttpMethod.Get, url, null, values);
+        }
+
+        public T Get<T>(string url = "", params object[] values)
+        {
+            return GetAsync<T>(url, values).Result;
+        }
+
+        public DataTransferObject<TData, TDataAddOn> GetV2<TData, TDataAddOn>(string url = "")
+        {
+            return GetV2Async<TData, TDataAddOn>(url).Result;
+        }
+
+        public async Task<DataTransferObject<TData, TDataAddOn>> GetV2Async<TData, TDataAddOn>(string url = "")
+        {
+            return await SendV2<TData, TDataAddOn>(HttpMethod.Get, url, null);
+        }
+
+        public DataTransferObject<TData, TDataAddOn> PostV2<TData, TDataAddOn>(string url, DataTransferObject<TData, TDataAddOn> body)
+        {
+            return PostAsyncV2<TData, TDataAddOn>(url, body).Result;
+        }
+
+        public async Task<DataTransferObject<TData, TDataAddOn>> PostAsyncV2<TData, TDataAddOn>(string url, DataTransferObject<TData, TDataAddOn> body)
+        {
+            return await SendV2<TData, TDataAddOn>(HttpMethod.Post, url, body);
+        }
+
+        public DataTransferObject<TData, TDataAddOn> PutV2<TData, TDataAddOn>(string url, DataTransferObject<TData, TDataAddOn> body)
+        {
+            return PutV2Async<TData, TDataAddOn>(url, body).Result;
+        }
+
+        public async Task<DataTransferObject<TData, TDataAddOn>> PutV2Async<TData, TDataAddOn>(string url, DataTransferObject<TData, TDataAddOn> body)
+        {
+            return await SendV2<TData, TDataAddOn>(HttpMethod.Put, url, body);
+        }
+
+        private async Task<DataTransferObject<TData, TDataAddOn>> SendV2<TData, TDataAddOn>(HttpMethod verb, string url, object body)
+        {
+            Headers["api-version"] = "2";
+            DataTransferObject<TData, TDataAddOn> dto = await Send<DataTransferObject<TData, TDataAddOn>>(verb, url, body);
+            if (dto == null)
+            {
+                dto = new DataTransferObject<TData, TDataAddOn>();
+                dto.Errors.Add("No answer from " + BaseAddress + url);
+            }
+            return dto;
         }
 
         public async Task<T> PostAsync<T>(string url = "", object body = null)

@@ -1,0 +1,9 @@
+using TELVILIO.ServiceCommon;
+using UT.Models;
+
+namespace TELVILIO.ApiClient
+{
+    public interface IutcompanyApiClientBase : IApiLayer<utcompany, IutcompanyApiClientBase>
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace UT.Models
+{
+    public interface IUTAuthorizedDB
+    {
+    }
+}

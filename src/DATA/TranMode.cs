@@ -1,0 +1,9 @@
+namespace TELVILIO.DATA
+{
+    public enum TranMode
+    {
+        None,
+        Add,
+        Update
+    }
+}

@@ -1,0 +1,6 @@
+namespace TELVILIO.ServiceCommon
+{
+    public interface IModalBase : IStaticModalBase
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace TELVILIO.ServiceCommon
+{
+    public interface IServiceLayer
+    {
+        IModalBase Current { get; }
+
+        bool FillByKey(object pkvalue);
+    }
+}

@@ -1,0 +1,9 @@
+namespace TELVILIO.ServiceCommon
+{
+    public interface IStaticModalBase
+    {
+        string PrimaryKey { get; }
+
+        object PrimaryKeyValue { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TELVILIO.ServiceCommon.Notifications
+{
+    public class Message<T>
+    {
+        public T Data { get; set; }
+    }
+}
