@@ -41,6 +41,7 @@ namespace TELVILIO.ApiClient
 
         internal static ApiClientIntialization<TModel> Initialization = null;
         internal static List<TModel> staticCachedList;
+        static readonly object cacheLock = new object();
 
         public bool ReturnObject { get; set; }
         public bool ReturnAddOn { get; set; }
@@ -173,11 +174,21 @@ namespace TELVILIO.ApiClient
                         response = cachedList.AsQueryable().Where(FilterConditionsDynamic, FilterConditionsValues).ToList();
                         Notifier.Subscribe(string.Format("{0}_refreshed", typeof(TModel).Name), async (Message<object> x) =>
                         {
-                            TModel newRecord = await GetByKeyAsync(x.Data);
-                            TModel cachedRecord = cachedList.FirstOrDefault(o => o.PrimaryKeyValue.Equals(newRecord.PrimaryKeyValue));
-                            if (cachedRecord != null)//check if record already exist in cache
+                            TModel newRecord;
+                            try
                             {
-                                lock (cachedRecord)
+                                newRecord = await GetByKeyAsync(x.Data);
+                            }
+                            catch (Exception)//nothing observes this handler; the cache keeps its copy
+                            {
+                                return;
+                            }
+                            if (newRecord == null)
+                                return;
+                            lock (cacheLock)
+                            {
+                                TModel cachedRecord = cachedList.FirstOrDefault(o => o.PrimaryKeyValue.Equals(newRecord.PrimaryKeyValue));
+                                if (cachedRecord != null)//check if record already exist in cache
                                 {
                                     int cachedRecordIndex = cachedList.IndexOf(cachedRecord);
                                     if (cachedRecordIndex != -1)//if found then update
@@ -185,25 +196,28 @@ namespace TELVILIO.ApiClient
                                         cachedList[cachedRecordIndex] = newRecord;
                                     }
                                 }
-                            }
-                            else//inseted new in loded to list
-                            {
-                                cachedList.Add(newRecord);
+                                else//inseted new in loded to list
+                                {
+                                    cachedList.Add(newRecord);
+                                }
                             }
                         });
                         Notifier.Subscribe(string.Format("{0}_deleted", typeof(TModel).Name), (Message<object> x) =>
                         {
-                            TModel cachedRecord = cachedList.FirstOrDefault(o => o.PrimaryKeyValue.Equals(x.Data));
-                            if (cachedRecord != null)
+                            lock (cacheLock)
                             {
-                                cachedList.Remove(cachedRecord);
+                                TModel cachedRecord = cachedList.FirstOrDefault(o => o.PrimaryKeyValue.Equals(x.Data));
+                                if (cachedRecord != null)
+                                {
+                                    cachedList.Remove(cachedRecord);
+                                }
                             }
                         });
                     }
                     return response;
                 }
             }
-            else return cachedList.AsQueryable().Where(FilterConditionsDynamic, FilterConditionsValues).ToList();
+            else lock (cacheLock) return cachedList.AsQueryable().Where(FilterConditionsDynamic, FilterConditionsValues).ToList();
         }
 
         protected List<TModel> GetAll(string Route, params object[] Parameters)

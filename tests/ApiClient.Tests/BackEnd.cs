@@ -20,6 +20,14 @@ namespace ApiClient.Tests
     {
     }
 
+    /// <summary>The context of a caller whose thread is blocked: work posted to it never runs.</summary>
+    public class BlockedContext : SynchronizationContext
+    {
+        public override void Post(SendOrPostCallback d, object state)
+        {
+        }
+    }
+
     [CollectionDefinition("Back end")]
     public class BackEndCollection : ICollectionFixture<BackEnd>
     {

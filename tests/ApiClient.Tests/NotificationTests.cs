@@ -27,6 +27,7 @@ namespace ApiClient.Tests
                 Assert.True(request.PostV2("?mode=Add", new DataTransferObject<utauthorizeddb, object>(new utauthorizeddb()) { Mode = TranMode.Add }).IsSuccess);
             Assert.Equal(new[] { 1, 2 }, BackEnd.Keys(auth.GetAll()));
 
+            Notifier.Publish("utauthorizeddb_refreshed", 99);
             Notifier.Publish("utauthorizeddb_refreshed", 3);
             Assert.True(SpinWait.SpinUntil(() => auth.GetAll().Count == 3, TimeSpan.FromSeconds(10)));
             Notifier.Publish("utauthorizeddb_deleted", 3);

@@ -1,6 +1,7 @@
 using TELVILIO.ApiClient;
 using TELVILIO.DATA;
 using TELVILIO.ServiceCommon;
+using TELVILIO.Utils;
 using UT.Models;
 using Xunit;
 
@@ -23,6 +24,12 @@ namespace ApiClient.Tests
             Assert.Equal(5, (await menus.GetAllAsync()).Count);
             Assert.Equal("UTSALES", menus.GetV2<utmenu, object>("5").Data.appcode);
             Assert.Equal(5, (await menus.GetV2Async<utmenu, object>("5")).RecordPosition);
+
+            using (var request = new HttpHelper(menus.Uri, "api/utmenu/"))
+            {
+                request.Get<utmenu>("1");
+                Assert.Equal("UTSALES", request.Get<utmenu>("2").appcode);
+            }
         }
 
         [Fact]
@@ -91,6 +98,9 @@ namespace ApiClient.Tests
             await apps.SaveAsync();
 
             Assert.Equal("UTEDITED", apps.GetByKey(2).appcode);
+
+            apps.Current.appid = 999;
+            Assert.Equal("utapp 999 does not exist.", Assert.Single(Assert.Throws<ESSBLException>(() => apps.Save()).ErrorInfo));
         }
 
         [Fact]

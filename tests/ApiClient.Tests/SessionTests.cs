@@ -1,4 +1,5 @@
 using TELVILIO.ApiClient;
+using TELVILIO.ServiceCommon;
 using TELVILIO.ServiceCommon.Notifications;
 using TELVILIO.Utils;
 using UT.Models;
@@ -66,15 +67,33 @@ namespace ApiClient.Tests
                 Assert.Equal("UTADMIN", Notifier.Instance.appcode);
                 Assert.Same(IoC.ResolveStatic<IutinstanceApiClientBase>().ActiveInstance, Notifier.Instance);
 
-                var otherApp = Assert.Throws<AggregateException>(() => sessions.ClaimSession<utauthorizeddb>(backEnd.Token, 2, backEnd.Url));
-                Assert.Equal("Instance 2 is not of application UTADMIN.", otherApp.GetBaseException().Message);
-                var badToken = Assert.Throws<AggregateException>(() => sessions.ClaimSession<utauthorizeddb>("bad", 1, backEnd.Url));
-                Assert.Equal("Invalid token.", badToken.GetBaseException().Message);
+                var otherApp = Assert.Throws<ESSBLException>(() => sessions.ClaimSession<utauthorizeddb>(backEnd.Token, 2, backEnd.Url));
+                Assert.Equal("Instance 2 is not of application UTADMIN.", otherApp.Message);
+                var badToken = Assert.Throws<ESSBLException>(() => sessions.ClaimSession<utauthorizeddb>("bad", 1, backEnd.Url));
+                Assert.Equal("Invalid token.", badToken.Message);
             }
             finally
             {
                 sessions.ClaimSession<utauthorizeddb>(backEnd.Token, 1, backEnd.Url);
             }
+        }
+
+        [Fact]
+        public void BlockingCallsDoNotWaitOnTheCallersContext()
+        {
+            Task calls = Task.Factory.StartNew(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(new BlockedContext());
+                Assert.True(IoC.ResolveStatic<IutsessionhdrApiClientBase>().ClaimSession<utauthorizeddb>(backEnd.Token, 1, backEnd.Url));
+                utmenuApiClientBase menus = new utmenuApiClientBase();
+                Assert.Equal(4, menus.Get("4").menuid);
+                Assert.Equal("UTSALES", menus.GetByKey(2).appcode);
+                utappApiClientBase apps = new utappApiClientBase();
+                apps.New();
+                apps.Current.appcode = "UTBLOCKED";
+                apps.Save();
+            }, TaskCreationOptions.LongRunning);
+            Assert.True(calls.Wait(TimeSpan.FromSeconds(10)));
         }
 
         [Fact]

@@ -92,7 +92,7 @@ namespace TELVILIO.ApiClient
 
         public void Save<TDataAddOn>(TDataAddOn dataAddOn)
         {
-            SaveAsync<TDataAddOn>(dataAddOn).Wait();
+            Task.Run(() => SaveAsync<TDataAddOn>(dataAddOn)).GetAwaiter().GetResult();
         }
         #endregion
         #region AddDefaultCondition
@@ -396,7 +396,7 @@ namespace TELVILIO.ApiClient
             }
             if (FilterConditionsDynamic.Count > 0)
             {
-                dto.Conditions = new Dictionary<string, object[]>();
+                dto.Conditions = dto.Conditions ?? new Dictionary<string, object[]>();
                 for (int i = 0; i < FilterConditionsDynamic.Count; i++)
                 {
                     dto.Conditions[FilterConditionsDynamic[i]] = FilterConditionsValues[i];
@@ -537,6 +537,8 @@ namespace TELVILIO.ApiClient
             using (var request = new HttpHelper(this.Uri, this.Address))
             {
                 var result = await request.PostAsyncV2<TModel, TDataAddOn>(queryBuilder, dto);
+                if (!result.IsSuccess && !ApiUtils.DontThrowApiException)
+                    throw new ESSBLException(result.Errors);
                 SetResponseHeader(result);
             }
         }

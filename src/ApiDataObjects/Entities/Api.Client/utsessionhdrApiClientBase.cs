@@ -45,7 +45,7 @@ namespace TELVILIO.ApiClient
 
         public bool ClaimSession<T>(string token, int instanceId, string apiUrl) where T : IUTAuthorizedDB, new()
         {
-            return ClaimSessionAsync<T>(token, instanceId, apiUrl).Result;
+            return Task.Run(() => ClaimSessionAsync<T>(token, instanceId, apiUrl)).GetAwaiter().GetResult();
         }
 
         public async Task<bool> ClaimSessionAsync<T>(string token, int instanceId, string apiUrl) where T : IUTAuthorizedDB, new()

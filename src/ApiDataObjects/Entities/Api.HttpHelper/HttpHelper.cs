@@ -39,21 +39,19 @@ namespace TELVILIO.Utils
                 sbUrl.Append("/");
                 sbUrl.Append(value);
             }
-            httpClient.BaseAddress = new Uri(sbUrl.ToStr());
+            HttpRequestMessage request = new HttpRequestMessage(verb, new Uri(sbUrl.ToStr()));
 
             if (Headers != null)
                 foreach (KeyValuePair<string, string> header in Headers)
-                    httpClient.DefaultRequestHeaders.Add(header.Key, header.Value);
+                    request.Headers.Add(header.Key, header.Value);
 
             if (!Anonymous)
-                httpClient.DefaultRequestHeaders.Add("token", ApiUtils.Token);
-
-            HttpRequestMessage request = new HttpRequestMessage(verb, httpClient.BaseAddress);
+                request.Headers.Add("token", ApiUtils.Token);
 
              MediaTypeFormatter formatter = new JsonMediaTypeFormatter();
 
             #region Intialize MIME Type Handler to handle R/W request to Requested-Content Type on API side
-            httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+            request.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             #endregion
 
             if (body != null)
@@ -87,12 +85,12 @@ namespace TELVILIO.Utils
 
         public T Get<T>(string url = "", params object[] values)
         {
-            return GetAsync<T>(url, values).Result;
+            return Task.Run(() => GetAsync<T>(url, values)).GetAwaiter().GetResult();
         }
 
         public DataTransferObject<TData, TDataAddOn> GetV2<TData, TDataAddOn>(string url = "")
         {
-            return GetV2Async<TData, TDataAddOn>(url).Result;
+            return Task.Run(() => GetV2Async<TData, TDataAddOn>(url)).GetAwaiter().GetResult();
         }
 
         public async Task<DataTransferObject<TData, TDataAddOn>> GetV2Async<TData, TDataAddOn>(string url = "")
@@ -102,7 +100,7 @@ namespace TELVILIO.Utils
 
         public DataTransferObject<TData, TDataAddOn> PostV2<TData, TDataAddOn>(string url, DataTransferObject<TData, TDataAddOn> body)
         {
-            return PostAsyncV2<TData, TDataAddOn>(url, body).Result;
+            return Task.Run(() => PostAsyncV2<TData, TDataAddOn>(url, body)).GetAwaiter().GetResult();
         }
 
         public async Task<DataTransferObject<TData, TDataAddOn>> PostAsyncV2<TData, TDataAddOn>(string url, DataTransferObject<TData, TDataAddOn> body)
@@ -112,7 +110,7 @@ namespace TELVILIO.Utils
 
         public DataTransferObject<TData, TDataAddOn> PutV2<TData, TDataAddOn>(string url, DataTransferObject<TData, TDataAddOn> body)
         {
-            return PutV2Async<TData, TDataAddOn>(url, body).Result;
+            return Task.Run(() => PutV2Async<TData, TDataAddOn>(url, body)).GetAwaiter().GetResult();
         }
 
         public async Task<DataTransferObject<TData, TDataAddOn>> PutV2Async<TData, TDataAddOn>(string url, DataTransferObject<TData, TDataAddOn> body)
