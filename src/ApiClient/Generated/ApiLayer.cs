@@ -438,31 +438,31 @@ namespace TELVILIO.ApiClient
             set;
         }
 
-        public DataTransferObject<TModel1, TDataAddOn>
-            PostV2<TModel1, TDataAddOn>(
+        public DataTransferObject<TData, TDataAddOn>
+            PostV2<TData, TDataAddOn>(
                 string queryString,
-                DataTransferObject<TModel1, TDataAddOn>
+                DataTransferObject<TData, TDataAddOn>
                     bodyObject)
         {
             using (var request = new HttpHelper(this.Uri, this.Address))
             {
-                var result = request.PostV2<TModel1, TDataAddOn>(queryString, bodyObject);
+                var result = request.PostV2<TData, TDataAddOn>(queryString, bodyObject);
                 if (!result.IsSuccess && !ApiUtils.DontThrowApiException)
                     throw new ESSBLException(result.Errors);
                 return result;
             }
         }
 
-        public async Task<DataTransferObject<TModel1, TDataAddOn>>
+        public async Task<DataTransferObject<TData, TDataAddOn>>
             PostAsyncV2
-                <TModel1, TDataAddOn>(
+                <TData, TDataAddOn>(
                 string queryString,
-                DataTransferObject<TModel1, TDataAddOn>
+                DataTransferObject<TData, TDataAddOn>
                     bodyObject)
         {
             using (var request = new HttpHelper(this.Uri, this.Address))
             {
-                var result = await request.PostAsyncV2<TModel1, TDataAddOn>(queryString, bodyObject);
+                var result = await request.PostAsyncV2<TData, TDataAddOn>(queryString, bodyObject);
                 if (!result.IsSuccess && !ApiUtils.DontThrowApiException)
                     throw new ESSBLException(result.Errors);
                 return result;
@@ -471,7 +471,7 @@ namespace TELVILIO.ApiClient
 
 
 
-        public DataTransferObject<TModel1, TDataAddOn> PutV2<TModel1, TDataAddOn>(string queryString, DataTransferObject<TModel1,TDataAddOn> bodyObject)
+        public DataTransferObject<TData, TDataAddOn> PutV2<TData, TDataAddOn>(string queryString, DataTransferObject<TData,TDataAddOn> bodyObject)
         {
             using (var request= new HttpHelper(this.Uri,this.Address))
             {
@@ -482,10 +482,10 @@ namespace TELVILIO.ApiClient
             }
         }
 
-        public async Task<DataTransferObject<TModel1, TDataAddOn>> 
-            PutV2Async<TModel1, TDataAddOn>(
+        public async Task<DataTransferObject<TData, TDataAddOn>> 
+            PutV2Async<TData, TDataAddOn>(
                 string queryString,
-                DataTransferObject<TModel1, TDataAddOn>  bodyObject)
+                DataTransferObject<TData, TDataAddOn>  bodyObject)
         {
             using (var request = new HttpHelper(this.Uri, this.Address))
             {
