@@ -395,12 +395,12 @@ namespace TELVILIO.ApiClient
         }
         internal void SetRequestHeader(HttpHelper request)
         {
-            TELVILIO.ServiceCommon.RequestHeader header = new TELVILIO.ServiceCommon.RequestHeader();
+            RequestHeader header = new RequestHeader();
             header.ReturnObject = ReturnObject;
             SetRequestHeader(header);
             request.Headers["attributes"] = JsonConvert.SerializeObject(header, new JsonSerializerSettings() { NullValueHandling = NullValueHandling.Ignore });
         }
-        internal virtual void SetRequestHeader(TELVILIO.ServiceCommon.RequestHeader header)
+        internal virtual void SetRequestHeader(RequestHeader header)
         {
 
         }
