@@ -46,8 +46,6 @@ namespace TELVILIO.ApiClient
 
         public async Task<DataTransferObject<DtoLogin, object>> Login(string username, string password)
         {
-            DataTransferObject<DtoLogin, object> result;
-            
             using (var request = new HttpHelper(Uri, Address))
             {
                 request.Anonymous = true;
@@ -63,39 +61,26 @@ namespace TELVILIO.ApiClient
                     utsessionhdrApiClientBase._ActiveSession = response.Data.Session;
                 }
 
-                result = response;
+                return response;
             }
-
-            return result;
         }
 
         public bool CreateConnection<T>(string ApiUrl) where T : IUTAuthorizedDB, new()
         {
-            bool result = false;
-
-            try
+            if (!ApiUrls.ContainsKey(typeof(T).Assembly))
             {
-                if (!ApiUrls.ContainsKey(typeof(T).Assembly))
+                lock (typeof(T).Assembly)
                 {
-                    lock (typeof(T).Assembly)
+                    if (!ApiUrls.ContainsKey(typeof(T).Assembly))
                     {
-                        if (!ApiUrls.ContainsKey(typeof(T).Assembly))
-                        {
-                            ApiUrls.Add(typeof(T).Assembly, ApiUrl);
+                        ApiUrls.Add(typeof(T).Assembly, ApiUrl);
 
-                            ConnectionStatus = true;
-                        }
+                        ConnectionStatus = true;
                     }
                 }
-
-                result = true;
-            }
-            catch
-            {
-                throw;
             }
 
-            return result;
+            return true;
         }
 
         public async Task CreateConnectionAsync<T>(int instanceid, string apiUrl) where T : IUTAuthorizedDB, new()
