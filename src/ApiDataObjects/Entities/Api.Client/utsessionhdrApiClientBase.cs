@@ -55,8 +55,8 @@ namespace TELVILIO.ApiClient
 
             await utuserApi.CreateConnectionAsync<T>(instanceId, apiUrl);
 
-            // Claim the already exist sessionthr
-            ActiveSession = await GetAsync($"claim");
+            // Claim the already existing session
+            ActiveSession = await GetAsync("claim");
 
             if (ActiveSession == null)
                 throw new Exception("Invalid user token.");
