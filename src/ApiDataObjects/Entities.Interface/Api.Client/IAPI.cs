@@ -12,7 +12,6 @@ using TELVILIO.ServiceCommon.Attributes;
 
 namespace TELVILIO.ApiClient
 {
-    #region Test
 
 
     public interface IApiLayer : IApiAccess, IServiceLayer
@@ -38,7 +37,6 @@ namespace TELVILIO.ApiClient
         where TApiClient : IApiLayer
     {
     }
-    #endregion
 
 
 }
